@@ -4,6 +4,7 @@ using System.Linq;
 using _GARTADOR.RootNetworks;
 using DG.Tweening;
 using UnityEngine;
+using Random = UnityEngine.Random;
 
 namespace _GARTADOR.Grids
 {

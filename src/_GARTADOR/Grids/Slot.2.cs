@@ -6,27 +6,14 @@ using Random = UnityEngine.Random;
 
 namespace _GARTADOR.Grids
 {
-    public class Slot : MonoBehaviour 
+    public partial class Slot : MonoBehaviour 
     {
-        public UnityEvent onDig;
-
-        public UnityEvent onTimeout;
-        
         [HideInInspector]
         public bool isDug;
 
         public int dugBeats;
 
         private int dugBeatCounter;
-
-        [HideInInspector]
-        public BasicGrid grid;
-
-        /// <summary>
-        /// Grid coordinates come from the local x and z position, floored, so a slot at local (2.7,
-        /// 0, 3.2) sits at location (2, 3).
-        /// </summary>
-        public Vector2Int Location => new Vector2Int(Mathf.FloorToInt(transform.localPosition.x), Mathf.FloorToInt(transform.localPosition.z));
 
         /// <summary>
         /// Any Occupier anywhere under this slot, including a root vine's child, counts as
@@ -39,20 +26,13 @@ namespace _GARTADOR.Grids
             .Where(o => o.Location == Location + new Vector2Int(0, 1) || o.Location == Location + new Vector2Int(1, 0) ||
                         o.Location == Location + new Vector2Int(0, -1) || o.Location == Location + new Vector2Int(-1, 0)).ToArray();
 
-        //FINDS ALL POSSIBLE NEIGHBOURS IN NESW (missing neighbours are null)
-        public Slot[] GetNeighboursNESW() => new Slot[]
-        {
-            grid.slots.FirstOrDefault(o => o.Location == Location + new Vector2Int(0, 1)),
-            grid.slots.FirstOrDefault(o => o.Location == Location + new Vector2Int(1, 0)),
-            grid.slots.FirstOrDefault(o => o.Location == Location + new Vector2Int(0, -1)),
-            grid.slots.FirstOrDefault(o => o.Location == Location + new Vector2Int(-1, 0)),
-        };
-        
         //FINDS ALL POSSIBLE UNOCCUPIED NEIGHBOURS
         public Slot[] GetFreeNeighbours() => GetNeighbours().Where(o => !o.GetComponentInChildren<Occupier>()).ToArray();
 
         public void TryDig(Player player)
         {
+            // Try to destroy something on this slot
+            Debug.Log(name + " TryDig()");
             if (isDug) return;
             // The "strength" upgrade is the only way past an Undiggable child; without it such a
             // slot is never dug.
@@ -64,7 +44,7 @@ namespace _GARTADOR.Grids
             // With dugBeats 3, the slot stays dug for three beats and times out on the third.
             dugBeatCounter = dugBeats;
             
-            onDig.Invoke();
+            onDig.Invoke(player);
             isDug = true;
             
             var MonoBehaviours = GetComponentsInChildren<MonoBehaviour>();

@@ -6,14 +6,13 @@ using Random = UnityEngine.Random;
 
 namespace _GARTADOR.Grids
 {
-	public class Slot : MonoBehaviour
+	public partial class Slot : MonoBehaviour
 	{
 		public BasicGrid grid; // The grid we are in
 
 		public ParticleSystem DigParticle;
 		public ParticleSystem PickUpParticle;
 
-		public bool Occupied; // Is something on this slot?
 		public bool isRecentlyDug = false;
 
 		[SerializeField]
@@ -41,15 +40,6 @@ namespace _GARTADOR.Grids
 
 		public void Evil()
 		{
-		}
-
-		public void TryDig(Players.Player player)
-        {
-            // Try to destroy something on this slot
-            Debug.Log(name + " TryDig()");
-            // Whatever sits on this slot handles the dig through this event; with no listeners
-            // digging does nothing.
-            onDig?.Invoke(player);
 		}
 
 		/// <summary>
