@@ -122,7 +122,7 @@ public sealed class GameScene : IDisposable
             ("endScreenScoreComp", finalScore), ("lifeIconPrefab", lifeIcon), ("lifeIconContainer", Obj("Lives", scoreObject).transform),
             ("maxLives", 3), ("ShakeImpulseSource", Add<CinemachineImpulseSource>(scoreObject)),
             ("DoOnLost", Event(() => gameOverObject.SetActive(true), gameOver.UpdateScoreText, ticker.StopTicker)));
-        startScreen = Add<CanvasGroup>(Obj("StartScreen", root), ("alpha", 0f));
+        startScreen = Add<CanvasGroup>(Obj("StartScreen", root));
 
         var playersObject = Obj("Players", root);
         inputManager = Add<PlayerInputManager>(playersObject, ("playerPrefab", player));

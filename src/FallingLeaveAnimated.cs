@@ -54,9 +54,8 @@ public class FallingLeaveAnimated : MonoBehaviour
 
     IEnumerator WaitForCollect()
     {
-        // Waits one frame at most; if the fall takes longer, scoring still goes ahead before it
-        // lands.
-        if (!completed)
+        // Waits until the fall has completed, so a leaf is only scored once it has landed.
+        while (!completed)
             yield return null;
 
         ScoreManager.Instance.AddScore(scoreOnCollect);

@@ -107,6 +107,7 @@ public class FruityPointsScript : MonoBehaviour
             }
 
             chainTracker++;
+            var punten = puntenLijst[chainTracker-1];
             
             var visualBeet = Instantiate(visualBeetPrefab, offsetForVisual, Quaternion.identity);
             visualBeet.transform.DORotate(new Vector3(0,1800,0), 0.8f, RotateMode.WorldAxisAdd);
@@ -115,8 +116,8 @@ public class FruityPointsScript : MonoBehaviour
             visualDmg.Append(visualBeet.transform.DOScale(Vector3.one * 1.5f, 0.3f));
             visualDmg.OnComplete(() =>
             {
-                // Reads chainTracker when the tween ends, about 0.9 s later, not when it starts.
-                ScoreManager.Instance.AddScore(puntenLijst[chainTracker-1]);
+                // Pays this step's score, taken when the step starts.
+                ScoreManager.Instance.AddScore(punten);
                 Destroy(visualBeet.gameObject);
             });
             visualDmg.Play();

@@ -31,12 +31,11 @@ public class SpawnRandomOnPlane : MonoBehaviour
             var bounds = spawnOn.GetComponent<Collider>().bounds;
 
             spawnObject.transform.position = manualOffset + new Vector3(Random.Range(bounds.min.x,bounds.max.x), Random.Range(bounds.min.y,bounds.max.y), Random.Range(bounds.min.z,bounds.max.z));
-            // Min and max are the same value on each axis, so every object gets exactly
-            // randomRotations.
+            // Each axis turns between -randomRotations and +randomRotations.
             spawnObject.transform.rotation = Quaternion.Euler(new Vector3(
-                Random.Range(randomRotations.x, randomRotations.x), 
-                Random.Range(randomRotations.y, randomRotations.y), 
-                Random.Range(randomRotations.z, randomRotations.z)));
+                Random.Range(-randomRotations.x, randomRotations.x), 
+                Random.Range(-randomRotations.y, randomRotations.y), 
+                Random.Range(-randomRotations.z, randomRotations.z)));
             // The float Random.Range includes both ends, so minMaxScale is a closed range.
             float rndScale = Random.Range(minMaxScale.x, minMaxScale.y);
             spawnObject.transform.localScale = new Vector3(rndScale, rndScale, rndScale);

@@ -34,6 +34,8 @@ namespace _GARTADOR.Grids
                     slots.Add(slot);
                 }
             }
+
+            Instantiate(boulderPrefab, RandomSlot(true).transform);
         }
 
         void Start()

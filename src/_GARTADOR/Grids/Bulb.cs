@@ -63,9 +63,9 @@ namespace _GARTADOR.Grids
             tickAge++;
             tickCount++;
 
-            // tickCount is never reset here, so once ticksToGrow is reached every later tick grows
-            // again.
+            // Grows once every ticksToGrow ticks.
             if (tickCount < ticksToGrow) return;
+            tickCount = 0;
 
             //Build away
             var vines = new List<RootVine>();

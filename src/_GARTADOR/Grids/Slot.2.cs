@@ -35,8 +35,8 @@ namespace _GARTADOR.Grids
             Debug.Log(name + " TryDig()");
             if (isDug) return;
             // The "strength" upgrade is the only way past an Undiggable child; without it such a
-            // slot is never dug.
-            if(player.upgrade != "strength" && GetComponentInChildren<Undiggable>()) return;
+            // slot is never dug. A dig with no player goes ahead on any other slot.
+            if(GetComponentInChildren<Undiggable>() && player?.upgrade != "strength") return;
             
             // Subscribed once per dig; the isDug guard above keeps a second subscription from
             // being added while the first is still running.
