@@ -195,9 +195,9 @@ public sealed class GameScene : IDisposable
         for (var i = 0; i < MathF.Round(seconds * 60); i++) FrameRunner.Run(1 / 60f);
     }
 
-    public PlayerInput Pad(int number) => number >= 1 && number <= pads.Count && pads[number - 1] ? pads[number - 1] : null;
+    PlayerInput Pad(string name) => int.TryParse(name, out var n) && n >= 1 && n <= pads.Count && pads[n - 1] ? pads[n - 1] : null;
 
-    GameObject Target(string name) => int.TryParse(name, out var pad) ? Pad(pad)?.gameObject : GameObject.Find(name);
+    GameObject Target(string name) => int.TryParse(name, out _) ? Pad(name)?.gameObject : GameObject.Find(name);
 
     /// <summary>Runs one typed command and gives what it prints.</summary>
     public string Execute(string line)
@@ -219,17 +219,17 @@ public sealed class GameScene : IDisposable
                     var receiver = target.GetComponentsInChildren<MonoBehaviour>().Where(c => c.gameObject == target)
                         .Select(c => (c, m: c.GetType().GetMethod(method, AnyInstance))).FirstOrDefault(r => r.m != null);
                     if (receiver.m == null) return $"{name} has no method {method}";
-                    receiver.m.Invoke(receiver.c, receiver.m.GetParameters().Select(p => Parse(argument.Single(), p.ParameterType)).ToArray());
+                    receiver.m.Invoke(receiver.c, receiver.m.GetParameters().Select(p => Parse(argument is [var a] ? a : throw new ArgumentException("it takes one argument"), p.ParameterType)).ToArray());
                     return "";
                 case ["set", var name, var path, var value] when Target(name) is { } target && path.Split('.') is [var type, var field]:
                     var component = target.GetComponentsInChildren<Component>().FirstOrDefault(c => c.gameObject == target && c.GetType().Name == type);
                     if (component == null) return $"{name} has no {type}";
                     Set(component, field, value);
                     return "";
-                case [var pad, "Move", var x, var y] when Pad(int.Parse(pad)) is { } input:
+                case [var pad, "Move", var x, var y] when Pad(pad) is { } input:
                     input.Perform("Move", new Vector2(float.Parse(x, CultureInfo.InvariantCulture), float.Parse(y, CultureInfo.InvariantCulture)));
                     return "";
-                case [var pad, "Action" or "Lift" or "JoinGame" or "LeaveGameOver"] when Pad(int.Parse(pad)) is { } input:
+                case [var pad, "Action" or "Lift" or "JoinGame" or "LeaveGameOver"] when Pad(pad) is { } input:
                     input.Perform(words[1]);
                     return "";
             }
