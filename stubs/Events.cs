@@ -12,7 +12,6 @@ namespace UnityEngine.Events
         [SerializeField] List<Action> calls = new List<Action>();
 
         public void AddListener(Action call) => calls.Add(call);
-        public void RemoveListener(Action call) => calls.Remove(call);
         public void Invoke() => calls.ToList().ForEach(call => call());
     }
 
@@ -22,7 +21,6 @@ namespace UnityEngine.Events
         [SerializeField] List<Action<T>> calls = new List<Action<T>>();
 
         public void AddListener(Action<T> call) => calls.Add(call);
-        public void RemoveListener(Action<T> call) => calls.Remove(call);
         public void Invoke(T argument) => calls.ToList().ForEach(call => call(argument));
     }
 }
