@@ -219,7 +219,9 @@ public sealed class GameScene : IDisposable
                     var receiver = target.GetComponentsInChildren<MonoBehaviour>().Where(c => c.gameObject == target)
                         .Select(c => (c, m: c.GetType().GetMethod(method, AnyInstance))).FirstOrDefault(r => r.m != null);
                     if (receiver.m == null) return $"{name} has no method {method}";
-                    receiver.m.Invoke(receiver.c, receiver.m.GetParameters().Select(p => Parse(argument is [var a] ? a : throw new ArgumentException("it takes one argument"), p.ParameterType)).ToArray());
+                    receiver.m.Invoke(receiver.c, receiver.m.GetParameters()
+                        .Select(p => Parse(argument is [var a] ? a : throw new ArgumentException("it takes one argument"), p.ParameterType))
+                        .ToArray());
                     return "";
                 case ["set", var name, var path, var value] when Target(name) is { } target && path.Split('.') is [var type, var field]:
                     var component = target.GetComponentsInChildren<Component>().FirstOrDefault(c => c.gameObject == target && c.GetType().Name == type);
