@@ -111,7 +111,7 @@ public sealed class GameScene : IDisposable
             {
                 Special(2, 4, -1, bonus.OnEvent), Special(3, 6, -1, mushrooms.StartEvent), Special(4, 6, -1, levelUp.LevelUp)
             }));
-        Set(levelUp, "ticker", ticker);
+        levelUp.ticker = ticker;
         Add<SubToTicker>(tickerObject).OnTick.AddListener(leaves.OnEvent);
 
         var scoreObject = Obj("Score", root);
@@ -262,10 +262,15 @@ public sealed class GameScene : IDisposable
         var shown = gameOver.gameObject.activeSelf ? "game over " + gameOver.scoreText.text : startScreen.alpha > 0.5f ? "start" : "game";
         text.Append($"score {score.scoreTextComp.text} | lives {lives} | beat {ticker.timesBeat} tick {ticker.timesTicked} " +
                     $"bpm {Convert.ToString(Get(ticker, "bpm"), CultureInfo.InvariantCulture)} | players {players.players.Count}" +
-                    string.Concat(pads.Where(p => p).Select(p => (number: pads.IndexOf(p) + 1, tile: Tile(p))).Select(p =>
-                        $" ({p.number} at {p.tile.x},{p.tile.y} on {(slots.TryGetValue(p.tile, out var under) ? Glyph(under) : ' ')})")) +
+                    string.Concat(Enumerable.Range(0, pads.Count).Where(i => pads[i]).Select(PadStatus)) +
                     $" | screen: {shown}");
         return text.ToString();
+
+        string PadStatus(int i)
+        {
+            var tile = Tile(pads[i]);
+            return $" ({i + 1} at {tile.x},{tile.y} on {(slots.TryGetValue(tile, out var under) ? Glyph(under) : ' ')})";
+        }
     }
 
     static Vector2Int Tile(Component c) => new Vector2Int(Mathf.FloorToInt(c.transform.position.x), Mathf.FloorToInt(c.transform.position.z));

@@ -28,20 +28,11 @@ namespace Cinemachine
 {
     public class CinemachineTargetGroup : Behaviour
     {
-        [Serializable]
-        public struct Target
-        {
-            public Transform target;
-            public float weight;
-            public float radius;
-        }
+        /// <summary>The transforms the camera keeps in view; nothing here weighs them.</summary>
+        public List<Transform> members = new List<Transform>();
 
-        public List<Target> m_Targets = new List<Target>();
-
-        public void AddMember(Transform t, float weight, float radius) =>
-            m_Targets.Add(new Target { target = t, weight = weight, radius = radius });
-
-        public void RemoveMember(Transform t) => m_Targets.RemoveAll(m => m.target == t);
+        public void AddMember(Transform t, float weight, float radius) => members.Add(t);
+        public void RemoveMember(Transform t) => members.Remove(t);
     }
 
     [Serializable]

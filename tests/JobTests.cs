@@ -37,7 +37,7 @@ public class JobTests
         scene.Run("wait 0.1", "join", "join", "wait 1");
         var (one, two) = (scene.pads[0].GetComponent<Player>(), scene.pads[1].GetComponent<Player>());
         Assert.Equal(new Vector3(5.5f, 0, 11.5f), two.transform.position);
-        Assert.Equal(2, GameObject.Find("Camera").GetComponent<CinemachineTargetGroup>().m_Targets.Count);
+        Assert.Equal(2, GameObject.Find("Camera").GetComponent<CinemachineTargetGroup>().members.Count);
         Assert.Equal(Color.green, two.outfitRenderer.materials[1].color);
         Assert.Contains("players 2", scene.Run("show"));
         Assert.Equal(new Vector2Int(12, 12), Play.Tile(scene.All<Bulb>().Single()));

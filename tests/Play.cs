@@ -41,7 +41,7 @@ static class Play
     /// <summary>Puts a mushroom on every free slot but the given ones.</summary>
     public static void Fill(this GameScene scene, params Vector2Int[] except)
     {
-        var mushroom = (GameObject)GameScene.Get(GameObject.Find("Mushrooms").GetComponent<EventMushroom>(), "mushroom");
+        var mushroom = GameObject.Find("Mushrooms").GetComponent<EventMushroom>().mushroom;
         foreach (var slot in scene.grid.slots.Where(s => !s.Occupied && !except.Contains(s.Location)))
             UnityEngine.Object.Instantiate(mushroom, slot.transform);
     }

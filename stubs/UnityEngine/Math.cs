@@ -150,12 +150,9 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random generator = new System.Random();
-        static int seedValue;
-
         public static int seed
         {
-            get => seedValue;
-            set => generator = new System.Random(seedValue = value);
+            set => generator = new System.Random(value);
         }
 
         public static void InitState(int seed) => Random.seed = seed;
