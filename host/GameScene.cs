@@ -33,7 +33,7 @@ public sealed class GameScene : IDisposable
     readonly PlayerInputManager inputManager;
     const BindingFlags AnyInstance = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
 
-    public GameScene(int seed)
+    public GameScene(int seed, bool joinOnStart = false)
     {
         var prefabs = Obj("Prefabs", null, active: false);
         var root = Obj("Scene", null, active: false);
@@ -129,7 +129,7 @@ public sealed class GameScene : IDisposable
         players = Add<PlayerManager>(playersObject, ("cinemachineTargetGroup", Add<CinemachineTargetGroup>(Obj("Camera", root))),
             ("playerSpawn", Obj("Spawn", playersObject, new Vector3(5.5f, 0, 11.5f)).transform), ("startScreenCanvasGroup", startScreen),
             ("doOnEnoughPlayers", Event(ticker.ResetTicker, grid.Reset, score.Reset, () => score.SetScore(0))),
-            ("doOnNotEnoughPlayers", Event(ticker.StopTicker)));
+            ("doOnNotEnoughPlayers", Event(ticker.StopTicker)), ("joinOnStart", joinOnStart));
         Add<PlayerColorManager>(playersObject);
 
         var ground = Obj("Ground", root, new Vector3(12, 0, 12));

@@ -48,6 +48,9 @@ public class JobTests
         var beats = scene.ticker.timesBeat;
         scene.Run("wait 3");
         Assert.Equal(beats, scene.ticker.timesBeat);
+        using var started = new GameScene(7, joinOnStart: true);
+        Assert.EndsWith("players 1 | screen: game", started.Run("wait 3"));
+        Assert.NotEqual(0, started.ticker.timesBeat);
     }
 
     [Fact]
@@ -140,6 +143,7 @@ public class JobTests
         Assert.All(gone, v => Assert.False(v));
         Assert.Equal(2, scene.All<RootVine>().Length);
         Assert.All(gone, v => Assert.False(v.slot.Occupied));
+        Assert.All(gone, v => Assert.DoesNotContain(v, (List<RootVine>)GameScene.Get(scene.All<Bulb>().Single(), "rootVines")));
     }
 
     [Fact]

@@ -55,7 +55,7 @@ public class RuleTests
     [Fact]
     public void Roots_DeadEndsCostALifeOnlyWhenLongSplitsSkipAheadAndTicksToGrowIsKept()
     {
-        foreach (var (length, lives) in new[] { (2, 3), (3, 2) })
+        foreach (var (length, lives) in new[] { (1, 3), (2, 3), (3, 2) })
         {
             using var scene = new GameScene(7);
             var corridor = Enumerable.Range(0, length + 1).Select(x => new Vector2Int(x, 0)).Append(new Vector2Int(length, 1)).ToArray();

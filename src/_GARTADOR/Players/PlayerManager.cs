@@ -38,14 +38,14 @@ namespace _GARTADOR.Players
 
         private void Start()
         {
+            startScreenCanvasGroup.DOFade(1, 0.8f);
+            startScreenActive = true;
+            doOnNotEnoughPlayers?.Invoke();
+
             if (joinOnStart)
             {
                 PlayerInputManager.instance.JoinPlayer();
             }
-
-            startScreenCanvasGroup.DOFade(1, 0.8f);
-            startScreenActive = true;
-            doOnNotEnoughPlayers?.Invoke();
         }
 
         public void OnPlayerJoined(PlayerInput playerInput)

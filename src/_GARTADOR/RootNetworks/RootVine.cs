@@ -77,7 +77,7 @@ namespace _GARTADOR.RootNetworks
                 }
                 destroyedVines.Add(o);
 
-                bulb.RemoveVine(this);
+                bulb.RemoveVine(o);
                 // Marks each segment so model updates skip it while the bulb plays the removal
                 // sequence.
                 o.toDestroy = true;
@@ -98,7 +98,7 @@ namespace _GARTADOR.RootNetworks
             
             RootVine vineToCheck = startVine;
 
-            while (vineToCheck.prev.next.Count == 1)
+            while (vineToCheck.prev.prev != null && vineToCheck.prev.next.Count == 1)
             {
                 toDestroy.Add(vineToCheck.prev);
                 vineToCheck = vineToCheck.prev;
