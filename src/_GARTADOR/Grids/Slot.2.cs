@@ -70,5 +70,10 @@ namespace _GARTADOR.Grids
                 MyTicker.OnBeat -= Beat;
             }
         }
+
+        private void OnDestroy()
+        {
+            MyTicker.OnBeat -= Beat;
+        }
     }
 }

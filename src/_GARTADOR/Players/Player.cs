@@ -53,6 +53,7 @@ namespace _GARTADOR.Players
         {
             animator = GetComponentInChildren<Animator>();
             playerLocomotion = GetComponent<PlayerLocomotion>();
+            audiosource = GetComponent<AudioSource>();
             originalInteractionPositionLocalPosition = interactionPosition.localPosition;
         }
 

@@ -37,12 +37,14 @@ namespace _GARTADOR.Players
         public void AnimOnDig()
         {
             // The dig clip is picked at random and the actual dig happens on this animation frame.
+            audiosource.pitch = 1;
             audiosource.PlayOneShot(audioDig[Random.Range(0, audioDig.Length)]);
             player.TryDig();
         }
 
         public void AnimDigHit()
         {
+            audiosource.pitch = 1;
             audiosource.PlayOneShot(audioDigHit);
         }
 

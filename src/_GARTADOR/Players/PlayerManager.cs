@@ -24,6 +24,7 @@ namespace _GARTADOR.Players
         public Transform playerSpawn;
 
         private PlayerColorManager playerColorManager;
+        private readonly Dictionary<Player, int> playerIndices = new Dictionary<Player, int>();
 
         public CanvasGroup startScreenCanvasGroup;
         private bool startScreenActive = false;
@@ -60,9 +61,10 @@ namespace _GARTADOR.Players
             player.characterController.enabled = true;
             
             players.Add(player);
-            // The colour comes from the join order, so two players share a colour only past the
-            // palette's length.
-            var playerIndex = players.Count - 1;
+            // Each player takes the lowest index that no other player holds, so colours follow the
+            // join order and two players share a colour only past the palette's length.
+            var playerIndex = Enumerable.Range(0, players.Count).First(i => !playerIndices.ContainsValue(i));
+            playerIndices[player] = playerIndex;
             playerColorManager.SetColor(player, playerIndex);
 
             // The first player to join hides the start screen and starts the game; later joins
@@ -80,6 +82,7 @@ namespace _GARTADOR.Players
             var player = playerInput.GetComponent<Player>();
             cinemachineTargetGroup.RemoveMember(player.transform);
             players.Remove(player);
+            playerIndices.Remove(player);
 
             // The start screen returns only when the last player leaves.
             if (players.Count < 1 && !startScreenActive)
