@@ -241,11 +241,8 @@ namespace UnityEngine
             set => localRotationValue = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
 
-        public Transform parent { get => parentTransform; set => SetParent(value); }
-        public int childCount => children.Count;
+        public Transform parent { get => parentTransform; set => SetParent(value, true); }
         public Transform GetChild(int index) => children[index];
-
-        public void SetParent(Transform newParent) => SetParent(newParent, true);
 
         public void SetParent(Transform newParent, bool worldPositionStays)
         {
