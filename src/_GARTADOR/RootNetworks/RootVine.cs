@@ -98,16 +98,12 @@ namespace _GARTADOR.RootNetworks
             
             RootVine vineToCheck = startVine;
 
+            // Stops one step before the root, so the segment attached to the bulb is never
+            // collected.
             while (vineToCheck.prev.prev != null && vineToCheck.prev.next.Count == 1)
             {
                 toDestroy.Add(vineToCheck.prev);
                 vineToCheck = vineToCheck.prev;
-
-                // Stops one step before the root, so the segment attached to the bulb is never
-                // collected.
-                if (vineToCheck.prev.prev == null) {
-                    break;
-                }
             }
             
             RootVine newHead = vineToCheck.prev;
