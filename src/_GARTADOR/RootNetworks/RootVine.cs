@@ -55,10 +55,10 @@ namespace _GARTADOR.RootNetworks
                 prev.next.Remove(this);
             }
 
-            DestroyRestOfVineWithAnimationBanaan();
+            DestroyRestOfVineWithAnimation();
         }
 
-        public void DestroyRestOfVineWithAnimationBanaan()
+        public void DestroyRestOfVineWithAnimation()
         {
             if (prev)
             {
@@ -71,9 +71,9 @@ namespace _GARTADOR.RootNetworks
             while (stapel.Count > 0)
             {
                 RootVine o = stapel.Pop();
-                foreach (var next in o.next.Where(next => next))
+                foreach (var nextVine in o.next.Where(nextVine => nextVine))
                 {
-                    stapel.Push(next);
+                    stapel.Push(nextVine);
                 }
                 destroyedVines.Add(o);
 
@@ -93,8 +93,8 @@ namespace _GARTADOR.RootNetworks
         /// </summary>
         public List<RootVine> GetVinesToFirstCross(RootVine startVine)
         {
-            List<RootVine> toDestroy = new List<RootVine>();
-            toDestroy.Add(startVine);
+            List<RootVine> vinesToDestroy = new List<RootVine>();
+            vinesToDestroy.Add(startVine);
             
             RootVine vineToCheck = startVine;
 
@@ -102,7 +102,7 @@ namespace _GARTADOR.RootNetworks
             // collected.
             while (vineToCheck.prev.prev != null && vineToCheck.prev.next.Count == 1)
             {
-                toDestroy.Add(vineToCheck.prev);
+                vinesToDestroy.Add(vineToCheck.prev);
                 vineToCheck = vineToCheck.prev;
             }
             
@@ -110,7 +110,7 @@ namespace _GARTADOR.RootNetworks
             newHead.isHead = true;
             newHead.modelUpdater.UpdateModel();
             
-            return toDestroy;
+            return vinesToDestroy;
         }
         
         public override void IsDug(Player player)
