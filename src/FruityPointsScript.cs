@@ -118,7 +118,7 @@ public class FruityPointsScript : MonoBehaviour
             {
                 // Pays this step's score, taken when the step starts.
                 ScoreManager.Instance.AddScore(punten);
-                Destroy(visualBeet.gameObject);
+                Destroy(visualBeet);
             });
             visualDmg.Play();
             

@@ -78,7 +78,6 @@ namespace UnityEngine
 
         public bool activeSelf => active;
         public bool activeInHierarchy => !destroyed && active && (transform.parent is null || transform.parent.gameObject.activeInHierarchy);
-        public GameObject gameObject => this;
 
         public T AddComponent<T>() where T : Component, new()
         {

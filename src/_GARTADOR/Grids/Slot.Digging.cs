@@ -47,9 +47,7 @@ namespace _GARTADOR.Grids
             onDig.Invoke(player);
             isDug = true;
             
-            var MonoBehaviours = GetComponentsInChildren<MonoBehaviour>();
-
-            foreach (var monoBehaviour in MonoBehaviours)
+            foreach (var monoBehaviour in GetComponentsInChildren<MonoBehaviour>())
             {
                 // Each child behaviour gets OnDig with the digging player; children without that
                 // method are skipped.

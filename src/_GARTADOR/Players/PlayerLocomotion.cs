@@ -19,7 +19,7 @@ namespace _GARTADOR.Players
         {
             player = GetComponent<Player>();
             animator = GetComponentInChildren<Animator>();
-            charTransform = player.transform.GetChild(0).transform;
+            charTransform = player.transform.GetChild(0);
         }
 
         // Update is called once per frame
@@ -41,7 +41,7 @@ namespace _GARTADOR.Players
             // A small dead zone keeps the model facing its last direction when the stick is
             // released.
             if (moveDirection.magnitude > 0.1f) {
-                player.transform.GetChild(0).transform.rotation = Quaternion.LookRotation(moveDirection, Vector3.up);
+                player.transform.GetChild(0).rotation = Quaternion.LookRotation(moveDirection, Vector3.up);
             }
         }
 

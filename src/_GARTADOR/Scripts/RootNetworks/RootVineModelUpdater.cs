@@ -30,10 +30,10 @@ namespace _GARTADOR.Scripts.RootNetworks
                 return;
 
             // All meshes are hidden first so exactly one is left showing after the checks below.
-            vineStraight.gameObject.SetActive(false);
-            vineCorner.gameObject.SetActive(false);
-            vineT.gameObject.SetActive(false);
-            vineCross.gameObject.SetActive(false);
+            vineStraight.SetActive(false);
+            vineCorner.SetActive(false);
+            vineT.SetActive(false);
+            vineCross.SetActive(false);
             bool[] ownNeighboursNESW = GetOwnNeighboursNESW();
 
             var North = ownNeighboursNESW[0];
@@ -46,7 +46,7 @@ namespace _GARTADOR.Scripts.RootNetworks
             //Cross
             if (neighbourAmount == 0 || neighbourAmount == 4)
             {
-                vineCross.gameObject.SetActive(true);
+                vineCross.SetActive(true);
                 currentType = ModelType.Cross;
             }
 
