@@ -76,9 +76,9 @@ namespace _GARTADOR.Players
         /// <summary>
         /// Animation events pass a string; any value other than "true" gives movement back.
         /// </summary>
-        public void WhyDontTHeyJustFreezeHim(string why)
+        public void WhyDontTHeyJustFreezeHim(string freeze)
         {
-            if (why == "true")
+            if (freeze == "true")
             {
                 playerLocomotion.canMove = false;
                 return;
@@ -91,9 +91,9 @@ namespace _GARTADOR.Players
         /// <summary>
         /// Any value other than "true" hides the shovel.
         /// </summary>
-        public void Shovel(string why)
+        public void Shovel(string show)
         {
-            if (why == "true")
+            if (show == "true")
             {
                 shovel.SetActive(true);
                 return;
